@@ -1,0 +1,18 @@
+// Stand-in: ocupa el lugar de la interface de interop de la biblioteca de tipos MIDAS
+// (Midas.IAppServer); solo declara los métodos que KNmRetce implementa.
+namespace Midas
+{
+    /// <summary>
+    /// Interface de acceso a datos que el cliente de escritorio llama
+    /// </summary>
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+        object AS_DataRequest(string ProviderName, object Data);
+        object AS_GetProviderNames();
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
