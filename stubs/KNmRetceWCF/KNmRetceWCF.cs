@@ -2,10 +2,13 @@
 // Cada respuesta se calcula de la llamada o de lo que guardaron las anteriores.
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Threading;
 
 using KNmRetceBD.ServiceReference;
@@ -33,6 +36,7 @@ namespace KNmRetceWCF
                 operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
                 operation.Behaviors.Add(new ObjectArraySerializerBehavior(operation));
             }
+            host.Description.Behaviors.Add(new FaultReplyBehavior());
             host.Open();
             Console.WriteLine("KNmRetceWCF escuchando en " + endpoint.Address);
             Thread.Sleep(Timeout.Infinite);
@@ -182,6 +186,33 @@ namespace KNmRetceWCF
         public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
         {
             return new DataContractSerializer(type, name, ns, knownTypes.Concat(new[] { typeof(object[]) }));
+        }
+    }
+
+    /// <summary>
+    /// El WCF de Mono no responde los faults (sin código ni RelatesTo): se arma aquí la respuesta
+    /// </summary>
+    public class FaultReplyBehavior : IServiceBehavior, IErrorHandler
+    {
+        public void AddBindingParameters(ServiceDescription description, ServiceHostBase host, Collection<ServiceEndpoint> endpoints, BindingParameterCollection parameters) { }
+
+        public void Validate(ServiceDescription description, ServiceHostBase host) { }
+
+        public void ApplyDispatchBehavior(ServiceDescription description, ServiceHostBase host)
+        {
+            foreach (ChannelDispatcher dispatcher in host.ChannelDispatchers)
+                dispatcher.ErrorHandlers.Add(this);
+        }
+
+        public bool HandleError(Exception error)
+        {
+            return true;
+        }
+
+        public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+        {
+            fault = Message.CreateMessage(version, MessageFault.CreateFault(new FaultCode("Sender"), error.Message), null);
+            fault.Headers.RelatesTo = OperationContext.Current.IncomingMessageHeaders.MessageId;
         }
     }
 }
