@@ -67,9 +67,8 @@ namespace KNmRetceBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin catches communication and timeout errors itself and returns 0 with the
-            // error text. A failed reconnect therefore still passes this check, and the failure
-            // only shows up when the call after it is retried.
+            // ProgramLogin catches communication and timeout errors itself and returns 1 with the
+            // error text, so a failed reconnect is raised here too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
@@ -87,7 +86,9 @@ namespace KNmRetceBD
             // A faulted WCF channel cannot be used again, so a new channel is created each time.
             g_valueA = valueA;
             g_valueB = valueB;
-            // The old channel is replaced without being closed or aborted.
+            // The old channel is aborted before it is replaced, so channels do not stay open.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IKNmRetceWCF>(valueA, valueB).Channel;
         }
 
@@ -135,16 +136,11 @@ namespace KNmRetceBD
                     return DBNull.Value;
                 return oReturnComun;
             }
-            catch (TimeoutException)
+            catch (TimeoutException Tex)
             {
-                // A timeout is handled like a dropped connection, with a new login and one retry
-                // of the same update. A timeout does not show whether the first call was applied
-                // on the server.
-                InicializaServer();
-                object oReturnTimeout = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oReturnTimeout == null)
-                    return DBNull.Value;
-                return oReturnTimeout;
+                // A timeout does not show whether the update was applied on the server, so it is
+                // reported with the inactivity message and not sent again.
+                throw new COMException(Tex.GetType().FullName + Message);
             }
             catch (Exception Ex)
             {
@@ -426,18 +422,18 @@ namespace KNmRetceBD
             }
             catch (CommunicationException Cex)
             {
-                // Communication and timeout errors are not raised here. The method returns 0 with
+                // Communication and timeout errors are not raised here. The method returns 1 with
                 // the message in p_txtError, and p_data_out is set to the integer 0 and not to an
                 // array.
                 p_data_out = 0;
                 p_txtError = Cex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException Tex)
             {
                 p_data_out = 0;
                 p_txtError = Tex.Message;
-                return 0;
+                return 1;
             }
              catch (Exception Ex)
             {
@@ -646,16 +642,11 @@ namespace KNmRetceBD
                 pDataOUT = pDataOUT1;
                 return oReturn;
             }
-            catch (TimeoutException)
+            catch (TimeoutException Tex)
             {
-                // A timeout gets the same login and single re-run, so a statement that has already
-                // finished on the server can run again.
-                InicializaServer();
-                object[] pDataINWCF = (object[])pDataIN;
-                object[] pDataOUT1;
-                int oReturn = com.EjecutarSQL(pDataINWCF, out pDataOUT1, out pStError);
-                pDataOUT = pDataOUT1;
-                return oReturn;
+                // A timeout does not show whether the statement ran on the server, so it is
+                // reported with the inactivity message and not run again.
+                throw new COMException(Tex.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {

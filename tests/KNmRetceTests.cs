@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 using Xunit;
 
@@ -16,7 +17,7 @@ namespace KNmRetceBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_DevuelveUsuario_RechazaVacio_YSinServidorDevuelveCero()
+        public void ProgramLogin_DevuelveUsuario_RechazaVacio_YSinServidorDevuelveUno()
         {
             KNmRetce server = new KNmRetce();
             server.Set_Appserver("localhost", standIn.Port);
@@ -30,7 +31,7 @@ namespace KNmRetceBD.Tests
 
             KNmRetce nobody = new KNmRetce();
             nobody.Set_Appserver("localhost", StandIn.FreePort());
-            Assert.Equal(0, nobody.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.Equal(1, nobody.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
             Assert.Equal(0, dataOut);
             Assert.False(string.IsNullOrEmpty(error));
         }
@@ -56,6 +57,16 @@ namespace KNmRetceBD.Tests
 
             Assert.Contains("Cargos", ((string)server.AS_GetProviderNames()).Split(','));
             Assert.Equal(new object[] { "Cargos", 1 }, server.AS_GetParams("Cargos", ref ownerData));
+
+            // Tras un timeout no se sabe si el servidor aplicó el delta: no se envía otra vez
+            Task resumed = standIn.Pause(server);
+            COMException timeout = Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Turnos", new object[] { 1, "Noche" }, 0, out errorCount, ref ownerData));
+            Assert.EndsWith(Inactividad, timeout.Message);
+            resumed.Wait();
+            object none = DBNull.Value;
+            int turnos;
+            server.AS_GetRecords("Turnos", 0, out turnos, 0, null, ref none, ref ownerData);
+            Assert.Equal(1, turnos);
         }
 
         [Fact]
@@ -96,6 +107,11 @@ namespace KNmRetceBD.Tests
             Assert.Equal("EjecutarSQL: falta la sentencia", error);
 
             server.ActualizarSalidas("KNMRETCE");
+
+            Task resumed = standIn.Pause(server);
+            COMException timeout = Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "INSERT" }, out dataOut, out error));
+            Assert.EndsWith(Inactividad, timeout.Message);
+            resumed.Wait();
         }
 
         [Fact]

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceModel;
 using System.Threading.Tasks;
 
 namespace KNmRetceBD.Tests
@@ -47,6 +49,20 @@ namespace KNmRetceBD.Tests
         {
             process.Kill();
             process.WaitForExit();
+        }
+
+        /// <summary>
+        /// Acorta a un segundo la espera del canal de server y detiene el stand-in (SIGSTOP) dos segundos,
+        /// de modo que la llamada siguiente termina en TimeoutException y el stand-in la atiende después
+        /// </summary>
+        /// <returns>Tarea que termina un segundo después de reanudar el stand-in (SIGCONT)</returns>
+        public Task Pause(KNmRetce server)
+        {
+            FieldInfo com = typeof(KNmRetce).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance);
+            ((IContextChannel)com.GetValue(server)).OperationTimeout = TimeSpan.FromSeconds(1);
+            Process.Start("kill", "-STOP " + process.Id).WaitForExit();
+            return Task.Delay(2000).ContinueWith(t => Process.Start("kill", "-CONT " + process.Id).WaitForExit())
+                .ContinueWith(t => Task.Delay(1000).Wait());
         }
 
         public KNmRetce Connect(string user)
