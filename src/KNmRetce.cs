@@ -50,8 +50,8 @@ namespace KNmRetceBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
                private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
@@ -66,7 +66,7 @@ namespace KNmRetceBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             // ProgramLogin catches communication and timeout errors itself and returns 1 with the
             // error text, so a failed reconnect is raised here too.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -84,8 +84,8 @@ namespace KNmRetceBD
         {
             // The address is saved so that InicializaServer can rebuild the channel after a fault.
             // A faulted WCF channel cannot be used again, so a new channel is created each time.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_puerto = valueB;
             // The old channel is aborted before it is replaced, so channels do not stay open.
             if (com != null)
                 ((IClientChannel)com).Abort();

@@ -11,14 +11,14 @@ namespace KactusDiscovery
         private readonly ChannelFactory<T> factory;
 
         /// <summary>
-        /// Crear la fábrica de canales para net.tcp://valueA:valueB/T
+        /// Crear la fábrica de canales para net.tcp://servidor:puerto/T
         /// </summary>
-        /// <param name="valueA">Nombre del Adminitrador de Servicios</param>
-        /// <param name="valueB">Puerto de comunicación</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="servidor">Nombre del Adminitrador de Servicios</param>
+        /// <param name="puerto">Puerto de comunicación</param>
+        public ServiceWrapper(string servidor, string puerto)
         {
             factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name));
         }
 
         /// <summary>
