@@ -408,10 +408,9 @@ namespace KNmRetceBD
                 // these same login parameters on reconnect. The value is saved even if this login
                 // fails.
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
 
                 object[] pDataOUT;
-                int oReturn = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                int oReturn = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
 
                 p_data_out = pDataOUT;
                 return oReturn;
@@ -457,11 +456,11 @@ namespace KNmRetceBD
             try
             {
                 object[] pDataOUT1;
-                int pDataOUT2 = com.Generic(pIN, out pDataOUT1);
+                int oReturn = com.Generic(pIN, out pDataOUT1);
 
                 pDataOUT = pDataOUT1;
 
-                return pDataOUT2;
+                return oReturn;
             }
             catch (System.ServiceModel.FaultException Fex)
             {
@@ -543,9 +542,8 @@ namespace KNmRetceBD
             {
                 // The cast is inside the try block, so a value that is not an array becomes a
                 // COMException that names InvalidCastException.
-                object[] pDataIN = (object[])pArrPrograma;
                 object[] pDataOUT1;
-                com.BuscarPathProgramaArreglo(pDataIN, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT1);
                 pDataOUT = pDataOUT1;
             }
             catch (System.ServiceModel.FaultException Fex)
@@ -570,9 +568,7 @@ namespace KNmRetceBD
         {
             try
             {
-                object[] pDataINWCF = (object[])pDataIN;
-                int pDataOUT = com.GenerarRMT(pDataINWCF);
-                return pDataOUT;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException Fex)
             {
@@ -596,8 +592,7 @@ namespace KNmRetceBD
         {
             try
             {
-                object[] pIN = (object[])pDataIN;
-                com.AsignaEmpresa(pIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException Fex)
             {
@@ -621,9 +616,8 @@ namespace KNmRetceBD
         {
             try
             {
-                object[] pDataINWCF = (object[])pDataIN;
                 object[] pDataOUT1;
-                int oReturn = com.EjecutarSQL(pDataINWCF, out pDataOUT1, out pStError);
+                int oReturn = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return oReturn;
             }
@@ -636,9 +630,8 @@ namespace KNmRetceBD
                 // The retry is outside the try, so a second failure reaches the caller as a raw
                 // exception. If the SQL ran before the connection dropped, it can run twice.
                 InicializaServer();
-                object[] pDataINWCF = (object[])pDataIN;
                 object[] pDataOUT1;
-                int oReturn = com.EjecutarSQL(pDataINWCF, out pDataOUT1, out pStError);
+                int oReturn = com.EjecutarSQL((object[])pDataIN, out pDataOUT1, out pStError);
                 pDataOUT = pDataOUT1;
                 return oReturn;
             }
